@@ -45,6 +45,7 @@ namespace ControlPanel
         private MyImageButton editBtn = null;
         private MyImageButton editPresetBtn = null;
         private MyImageButton deleteBtn = null;
+        private MyImageButton listenBtn = null;
         private TwoStateImage led = null;
         private TwoStateImage connectedLed = null;
         private MyTextBox connectedText = null;
@@ -204,6 +205,15 @@ namespace ControlPanel
                                            this.Delete_btn,
                                            m_nIndex,
                                            "Delete instance");
+
+            if (si.eStreamType != StreamInfo.EStreamType.STREAMTYPE_AX)
+            {
+                listenBtn = new MyImageButton("listen_btn.jpg",
+                                              c, 605.0, 113.0,
+                                              this.Listen_btn,
+                                              m_nIndex,
+                                              "Listen to stream");
+            }
 
             led = new TwoStateImage("led_on.jpg",
                                      "led_off.jpg",
@@ -419,11 +429,13 @@ namespace ControlPanel
         }
 
         /// <summary>
-        /// Only valid on non-AX panels. On AX panels connectedLed and connectedTextTooltip are
-        /// never created.
+        /// AX panels have no connectedLed or connectedTextTooltip, so the call does nothing there.
         /// </summary>
         public void SetConnectionText(string Text)
         {                       
+            if (connectedLed == null)
+                return;
+
             // tooltip
             connectedLed.SetTooltip(Text);
 
