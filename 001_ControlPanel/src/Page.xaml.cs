@@ -124,7 +124,7 @@ namespace ControlPanel
         {
 
             // limit to last 500 lines
-            if (dbgList.Items.Count > 500)
+            if (dbgList.Items.Count >= 500)
                 dbgList.Items.RemoveAt(0);
             dbgList.Items.Add(DateTime.Now.ToString("MM-dd-HH:mm:ss.fff: ") + line);
         }
