@@ -58,21 +58,32 @@ namespace System.Windows
         /// <summary>Mouse enter, left button down and up at (x, y) of the element; false when it takes no input.</summary>
         public static bool Click(FrameworkElement target, double x = 0, double y = 0)
         {
+            if (!Press(target, x, y)) return false;
+            Release(target, x, y);
+            return true;
+        }
+
+        /// <summary>Mouse enter and left button down at (x, y) of the element; false when it takes no input.</summary>
+        public static bool Press(FrameworkElement target, double x = 0, double y = 0)
+        {
             if (!TakesInput(target)) return false;
-            Point p = OffsetOf(target);
-            p = new Point(p.X + x, p.Y + y);
+            Point p = At(target, x, y);
             for (FrameworkElement e = target; e != null; e = e.Parent as FrameworkElement)
                 e.RaiseMouse("enter", new MouseEventArgs { RootPosition = p });
             Bubble(target, "down", p);
-            Bubble(captured ?? target, "up", p);
             return true;
+        }
+
+        /// <summary>Left button up at (x, y) of the element; the element that captured the mouse gets it.</summary>
+        public static void Release(FrameworkElement target, double x = 0, double y = 0)
+        {
+            Bubble(captured ?? target, "up", At(target, x, y));
         }
 
         /// <summary>Moves the pointer to (x, y) of the element; the element that captured the mouse gets the move.</summary>
         public static void MouseMove(FrameworkElement target, double x, double y)
         {
-            Point p = OffsetOf(target);
-            Bubble(captured ?? target, "move", new Point(p.X + x, p.Y + y));
+            Bubble(captured ?? target, "move", At(target, x, y));
         }
 
         public static bool Type(TextBox box, string text)
@@ -95,6 +106,12 @@ namespace System.Windows
             MouseButtonEventArgs e = new MouseButtonEventArgs { RootPosition = p };
             for (UIElement el = target; el != null && !e.Handled; el = (el as FrameworkElement)?.Parent as UIElement)
                 el.RaiseMouse(kind, e);
+        }
+
+        static Point At(UIElement target, double x, double y)
+        {
+            Point p = OffsetOf(target);
+            return new Point(p.X + x, p.Y + y);
         }
 
         /// <summary>The element's position in the root: the sum of Canvas.Left/Top up its ancestors.</summary>
