@@ -21,8 +21,7 @@ namespace Tests
             Session s = new Session(edit);
             foreach (string name in encoders)
                 Assert.Equal("OK", s.Post("saveencodersvc.htm", "encodertype=MP3&encodername=" + name + "&streamcount=0"));
-            s.Open("main.htm");
-            s.Until(() => s.Get<StackPanel>("stack1").Children.Count == 3 + encoders.Length);
+            s.Open("main.htm", () => s.Get<StackPanel>("stack1").Children.Count == 3 + encoders.Length);
             return s;
         }
 
@@ -91,8 +90,7 @@ namespace Tests
             using Session s = new Session();
             Assert.Equal("OK", s.Post("saveencodersvc.htm", "encodertype=MP3&encodername=Two&streamcount=2&streamname1=web&streamtype1=http&address1=two.mp3"
                 + "&streamname2=sc&streamtype2=shoutcast&address2=radio.example.com:8000"));
-            s.Open("main.htm");
-            s.Until(() => s.Get<StackPanel>("stack1").Children.Count == 4);
+            s.Open("main.htm", () => s.Get<StackPanel>("stack1").Children.Count == 4);
             s.Click("stack1/2/19");
             s.Until(() => s.Text("stack1/2/8") == "0/2 streams online [?]");
             s.Until(() => s.Text("stack1/2/8") == "1/2 streams online [?]");
@@ -153,8 +151,7 @@ namespace Tests
         {
             using Session s = new Session();
             Assert.Equal("OK", s.Post("saveencodersvc.htm", "encodertype=AAC&encodername=Web AAC&streamcount=0"));
-            s.Open("main.htm");
-            s.Until(() => s.Get<StackPanel>("stack1").Children.Count == 4);
+            s.Open("main.htm", () => s.Get<StackPanel>("stack1").Children.Count == 4);
             s.Click(Ax + "/9");
             s.Click(Mp3 + "/11");
             s.Click("stack1/2/11");

@@ -55,9 +55,19 @@ namespace Tests
             PluginHost.PoppedUp = uri => Popups.Add(uri.ToString());
         }
 
-        public void Open(string page)
+        /// <summary>Opens the page and waits until ready(); a failure disposes the session, so the ports are free again.</summary>
+        public void Open(string page, Func<bool> ready = null)
         {
-            Browser.Open(new Uri(Server.BaseUri, page));
+            try
+            {
+                Browser.Open(new Uri(Server.BaseUri, page));
+                if (ready != null) Until(ready);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public T Get<T>(string path) where T : FrameworkElement

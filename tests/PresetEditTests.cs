@@ -19,9 +19,8 @@ namespace Tests
         static Session Open(string page)
         {
             Session s = new Session();
-            s.Open(page);
-            if (page == Live) // connected once the meters move
-                s.Until(() => s.Get<Rectangle>("canvas1/4/0/0").Height > 0);
+            // live: connected once the meters move
+            s.Open(page, page == Live ? () => s.Get<Rectangle>("canvas1/4/0/0").Height > 0 : null);
             return s;
         }
 
