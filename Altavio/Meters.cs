@@ -34,6 +34,13 @@ namespace Altavio
             SetLevel(0);
         }
 
+        protected void Place(double x, double y)
+        {
+            MeterX = x;
+            MeterY = y;
+            Init();
+        }
+
         /// <summary>The bar's length in pixels, held within the meter's height.</summary>
         public void SetLevel(int nLevel)
         {
@@ -53,9 +60,7 @@ namespace Altavio
 
         public IoMeter(double x, double y) : base(8, 105)
         {
-            MeterX = x;
-            MeterY = y;
-            Init();
+            Place(x, y);
         }
 
         protected override bool FromTop { get { return false; } }
@@ -67,9 +72,7 @@ namespace Altavio
     {
         public AgcMeter(double x, double y) : base(8, 88)
         {
-            MeterX = x;
-            MeterY = y;
-            Init();
+            Place(x, y);
         }
 
         protected override bool FromTop { get { return true; } }
