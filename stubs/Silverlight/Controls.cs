@@ -42,8 +42,8 @@ namespace System.Windows.Controls
 
     public class Canvas : Panel
     {
-        public static readonly DependencyProperty LeftProperty = new DependencyProperty("Left", 0.0);
-        public static readonly DependencyProperty TopProperty = new DependencyProperty("Top", 0.0);
+        public static readonly DependencyProperty LeftProperty = new DependencyProperty(0.0);
+        public static readonly DependencyProperty TopProperty = new DependencyProperty(0.0);
     }
 
     public class StackPanel : Panel { }
@@ -73,7 +73,7 @@ namespace System.Windows.Controls
 
     public static class ToolTipService
     {
-        public static readonly DependencyProperty ToolTipProperty = new DependencyProperty("ToolTip", null);
+        public static readonly DependencyProperty ToolTipProperty = new DependencyProperty(null);
         public static void SetToolTip(DependencyObject element, object value) { element.SetValue(ToolTipProperty, value); }
         public static object GetToolTip(DependencyObject element) { return element.GetValue(ToolTipProperty); }
     }
@@ -113,7 +113,7 @@ namespace System.Windows.Controls
 
     public class Image : FrameworkElement
     {
-        public static readonly DependencyProperty SourceProperty = new DependencyProperty("Source", null);
+        public static readonly DependencyProperty SourceProperty = new DependencyProperty(null);
         public ImageSource Source
         {
             get { return (ImageSource)GetValue(SourceProperty); }

@@ -43,8 +43,7 @@ namespace System.Windows.Media
 
     public class FontSource
     {
-        public FontSource(Stream stream) { Stream = stream; }
-        internal Stream Stream { get; }
+        public FontSource(Stream stream) { }
     }
 }
 
@@ -62,14 +61,12 @@ namespace System.Windows.Input
 {
     public class Cursor
     {
-        internal Cursor(string name) { Name = name; }
-        internal string Name { get; }
     }
 
     public static class Cursors
     {
-        public static readonly Cursor Arrow = new Cursor("Arrow");
-        public static readonly Cursor Hand = new Cursor("Hand");
+        public static readonly Cursor Arrow = new Cursor();
+        public static readonly Cursor Hand = new Cursor();
     }
 
     /// <summary>Carries the pointer's position in the root's coordinates.</summary>

@@ -74,10 +74,9 @@ namespace System.Windows.Threading
         readonly Dispatcher dispatcher = Dispatcher.Current;
         internal DateTime Due;
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled { get; private set; }
         public event EventHandler Tick;
-        public void Start() { Due = DateTime.UtcNow + Interval; IsEnabled = true; dispatcher.SetTimer(this, true); }
-        public void Stop() { IsEnabled = false; dispatcher.SetTimer(this, false); }
+        public void Start() { Due = DateTime.UtcNow + Interval; dispatcher.SetTimer(this, true); }
+        public void Stop() { dispatcher.SetTimer(this, false); }
         internal void RaiseTick() { Tick?.Invoke(this, EventArgs.Empty); }
     }
 }

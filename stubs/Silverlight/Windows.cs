@@ -24,8 +24,7 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        internal DependencyProperty(string name, object defaultValue) { Name = name; DefaultValue = defaultValue; }
-        internal string Name { get; }
+        internal DependencyProperty(object defaultValue) { DefaultValue = defaultValue; }
         internal object DefaultValue { get; }
     }
 
