@@ -174,9 +174,14 @@ namespace Tests
         [Fact]
         public void CP10_ListenOpensTheListenUrl()
         {
-            using Session s = Open();
-            s.Click(Mp3 + "/13");
-            Assert.Equal(new[] { "http://127.0.0.1:8000/live.mp3" }, s.Popups);
+            using Session s = new Session();
+            Assert.Equal("OK", s.Post("saveencodersvc.htm", "encodertype=AAC&encodername=Pushed&streamcount=2&streamname1=sc&streamtype1=shoutcast"
+                + "&address1=radio.example.com:8000&streamname2=ic&streamtype2=icecast&address2=ice.example.com:8000/live"));
+            Assert.Equal("OK", s.Post("saveencodersvc.htm", "encodertype=MP3&encodername=Empty&streamcount=0"));
+            s.Open("main.htm", () => s.Get<StackPanel>("stack1").Children.Count == 5);
+            foreach (string panel in new[] { Mp3, "stack1/2", "stack1/3" })
+                s.Click(panel + "/13");
+            Assert.Equal(new[] { "http://127.0.0.1:8000/live.mp3", "http://127.0.0.1:8000/", "http://127.0.0.1:8000/" }, s.Popups);
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace StubServer
             for (int k = 1; k <= (inst.IsEncoder ? inst.StreamCount : 0); k++)
                 if (inst.Get("streamtype" + k) == "http")
                     return string.Format("http://{0}:{1}/{2}", local, settings.streamingPort, inst.Get("address" + k));
-            return "";
+            return inst.IsEncoder ? string.Format("http://{0}:{1}/", local, settings.streamingPort) : "";
         }
 
         /// <summary>
