@@ -135,12 +135,13 @@ namespace StubServer
             }
         }
 
+        /// <summary>An encoder's first HTTP stream, else the streaming address itself; none for AX.</summary>
         string ListenUrl(Instance inst, IPAddress local)
         {
-            for (int k = 1; k <= (inst.IsEncoder ? inst.StreamCount : 0); k++)
-                if (inst.Get("streamtype" + k) == "http")
-                    return string.Format("http://{0}:{1}/{2}", local, settings.streamingPort, inst.Get("address" + k));
-            return inst.IsEncoder ? string.Format("http://{0}:{1}/", local, settings.streamingPort) : "";
+            if (!inst.IsEncoder)
+                return "";
+            int k = Enumerable.Range(1, inst.StreamCount).FirstOrDefault(n => inst.Get("streamtype" + n) == "http");
+            return string.Format("http://{0}:{1}/{2}", local, settings.streamingPort, k > 0 ? inst.Get("address" + k) : "");
         }
 
         /// <summary>
