@@ -202,6 +202,16 @@ namespace Tests
         }
 
         [Fact]
+        public void SaveWritesASmallValueThatReadsBack()
+        {
+            using Session s = new Session(json => json["presets"]["Rock"]["mixmiddle"] = "0.00001");
+            s.Open("presetedit.htm?preset=Rock");
+            s.Click("saveBtn");
+            s.Until(() => s.Boxes.Count > 0);
+            Assert.Equal("0.00001", s.PageValue("presetedit.htm?preset=Rock", "mixmiddle"));
+        }
+
+        [Fact]
         public void SaveShowsAFailedReplyAndEnablesSaveAgain()
         {
             using Session s = Open("presetedit.htm?preset=Rock");

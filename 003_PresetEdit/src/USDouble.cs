@@ -51,8 +51,9 @@ namespace PresetEdit
 
         public static string Format(double d)
         {
-            // The current culture may write a comma as the decimal separator.
-            string str = String.Format("{0}",d);
+            // Fixed-point, as Parse reads no exponent. The current culture may write a comma as the
+            // decimal separator.
+            string str = String.Format("{0:0.###############}",d);
             str = str.Replace(',', '.');
             return str;
         }
