@@ -225,9 +225,10 @@ namespace ControlPanel
         }
 
         /// <summary>
-        /// Shifts every later entry down one slot and renumbers it, so each StreamObj's index keeps
-        /// matching the server's order. For example, with 4 streams, deleting index 1 moves slots 2
-        /// and 3 to 1 and 2, the count drops to 3, and slot 3 is cleared.
+        /// Shifts every later entry and its status flag down one slot and renumbers it, so each
+        /// StreamObj's index keeps matching the server's order. For example, with 4 streams,
+        /// deleting index 1 moves slots 2 and 3 to 1 and 2, the count drops to 3, and slot 3 is
+        /// cleared.
         /// </summary>
         void cbOnStreamDeleted(uint nStreamIndex)
         {
@@ -242,6 +243,7 @@ namespace ControlPanel
             for (uint t = nStreamIndex + 1; t < m_nStreamCount; t++)
             {
                 m_as[t - 1] = m_as[t];
+                m_statusUpdated[t - 1] = m_statusUpdated[t];
                 // SetIndex is needed because each StreamObj reports its index back through the UI
                 // callbacks.
                 m_as[t - 1].SetIndex(t - 1);
@@ -252,6 +254,7 @@ namespace ControlPanel
 
             // delete last stream
             m_as[m_nStreamCount] = null;
+            m_statusUpdated[m_nStreamCount] = false;
         }
         void cbOnServerError()
         {
@@ -313,7 +316,10 @@ namespace ControlPanel
  
         void cbOnStreamInfo(uint nDevIndex, StreamInfo si)
         {
-            // create object
+            // create object. A repeated count reply restarts this chain, so the slot's old panel
+            // goes first.
+            if (m_as[nDevIndex] != null)
+                m_as[nDevIndex].RemoveFromPage();
             m_as[nDevIndex] = new StreamObj(this, nDevIndex, si,
                   new StreamObj.StreamEventCallback(OnUIStartStream),
                   new StreamObj.StreamEventCallback(OnUIStreamStop),

@@ -287,6 +287,7 @@ namespace ControlPanel
 
         public void RemoveFromPage()
         {
+            m_dt.Stop();
             m_page.stack1.Children.Remove(this.c);
         }
 
