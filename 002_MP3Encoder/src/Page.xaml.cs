@@ -1026,7 +1026,8 @@ namespace MP3Encoder
                 Regex rxInt = new Regex("^[0-9]+$");
                 if ( rxInt.IsMatch(this.wmLocalPort.Text) )
                 {
-                    nPort = UInt32.Parse(this.wmLocalPort.Text);
+                    // A digit string too long for uint leaves 0, an out-of-range port.
+                    UInt32.TryParse(this.wmLocalPort.Text, out nPort);
                     if (nPort < 1 || nPort > 65534)
                     {
                         MessageBox.Show("The port number is out of range. Please use a number between 1 and 65354.");
@@ -1038,9 +1039,8 @@ namespace MP3Encoder
                     MessageBox.Show("The port number could not be parsed. Please use a number between 1 and 65354.");
                     return;
                 }
-                if (rxInt.IsMatch(this.wmMaxClients.Text))
+                if (rxInt.IsMatch(this.wmMaxClients.Text) && UInt32.TryParse(this.wmMaxClients.Text, out nMaxClients))
                 {
-                    nMaxClients = UInt32.Parse(this.wmMaxClients.Text);
                     if (0 == nMaxClients)
                     {
                         MessageBox.Show("The maximum allowed client connections to the encoder cannot be zero. Please use a small number here (~1-10).");
@@ -1232,9 +1232,9 @@ namespace MP3Encoder
                 MessageBox.Show("Please do not use slashes in the stream name.");
                 return false;
             }
-            // The duplicate check is skipped when an edit keeps the exact same name, because that
-            // key is about to be replaced.
-            if (!bIsEditing || streamName != editingStreamName)
+            // The duplicate check is skipped when an edit keeps the same name in any case, because
+            // that key is about to be replaced.
+            if (!bIsEditing || streamName.ToLower() != editingStreamName.ToLower())
             {
                 if ( this.dict.ContainsKey( streamName.ToLower() ) )
                 {
