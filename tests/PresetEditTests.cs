@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
@@ -16,9 +17,9 @@ namespace Tests
     {
         const string Live = "presetedit.htm?streamname=Studio+AX&preset=Rock";
 
-        static Session Open(string page)
+        static Session Open(string page, Action<JsonNode> edit = null)
         {
-            Session s = new Session();
+            Session s = new Session(edit);
             // live: connected once the meters move
             s.Open(page, page == Live ? () => s.Get<Rectangle>("canvas1/4/0/0").Height > 0 : null);
             return s;
@@ -204,8 +205,7 @@ namespace Tests
         [Fact]
         public void SaveWritesASmallValueThatReadsBack()
         {
-            using Session s = new Session(json => json["presets"]["Rock"]["mixmiddle"] = "0.00001");
-            s.Open("presetedit.htm?preset=Rock");
+            using Session s = Open("presetedit.htm?preset=Rock", json => json["presets"]["Rock"]["mixmiddle"] = "0.00001");
             s.Click("saveBtn");
             s.Until(() => s.Boxes.Count > 0);
             Assert.Equal("0.00001", s.PageValue("presetedit.htm?preset=Rock", "mixmiddle"));
