@@ -195,100 +195,100 @@ namespace MP3Encoder
                             break;
                         case "rtmp":
                             {
-                                string snm_1 = GetItemAttributeString(String.Format("rtmpserver{0}", i), "value");
-                                uint snm_6 = GetItemAttributeUint(String.Format("rtmpport{0}", i), "value");
-                                string snm_2 = GetItemAttributeString(String.Format("rtmppath{0}", i), "value");
-                                string snm_3 = GetItemAttributeString(String.Format("rtmpstream{0}", i), "value");
-                                string snm_4 = GetItemAttributeString(String.Format("metadata{0}", i), "value");
-                                bool snm_5 = (0 != GetItemAttributeUint(String.Format("rtmpuseauth{0}", i), "value"));
-                                string snm_xp_1 = GetItemAttributeString(String.Format("rtmpusername{0}", i), "value");
-                                string snm_xp_2 = GetItemAttributeString(String.Format("rtmppassword{0}", i), "value");
-                                SetRTMP(streamName, snm_1, snm_6, snm_2, snm_3, snm_4, snm_5, snm_xp_1, snm_xp_2);
+                                string rtmpServer = GetItemAttributeString(String.Format("rtmpserver{0}", i), "value");
+                                uint nPort = GetItemAttributeUint(String.Format("rtmpport{0}", i), "value");
+                                string rtmpPath = GetItemAttributeString(String.Format("rtmppath{0}", i), "value");
+                                string rtmpStream = GetItemAttributeString(String.Format("rtmpstream{0}", i), "value");
+                                string metadata = GetItemAttributeString(String.Format("metadata{0}", i), "value");
+                                bool useAuthentication = (0 != GetItemAttributeUint(String.Format("rtmpuseauth{0}", i), "value"));
+                                string username = GetItemAttributeString(String.Format("rtmpusername{0}", i), "value");
+                                string password = GetItemAttributeString(String.Format("rtmppassword{0}", i), "value");
+                                SetRTMP(streamName, rtmpServer, nPort, rtmpPath, rtmpStream, metadata, useAuthentication, username, password);
                             }
                             break;
                         case "shoutcast":
                             {
-                                string snm_1 = GetItemAttributeString(String.Format("address{0}", i), "value");
-                                string snm_2 = GetItemAttributeString(String.Format("shoutcastpwd{0}", i), "value");
-                                string snm_3 = GetItemAttributeString(String.Format("shoutcastname{0}", i), "value");
-                                string snm_4 = GetItemAttributeString(String.Format("shoutcastgenre{0}", i), "value");
-                                string snm_5 = GetItemAttributeString(String.Format("shoutcasturl{0}", i), "value");
-                                uint snm_6 = GetItemAttributeUint(String.Format("shoutcastversion{0}", i), "value");
-                                uint snm_7 = GetItemAttributeUint(String.Format("shoutcaststreamid{0}", i), "value");
-                                string snm_8 = GetItemAttributeString(String.Format("metadata{0}", i), "value");
-                                bool snm_9 = (0 != GetItemAttributeUint(String.Format("shoutcastpub{0}", i), "value"));
-                                SetShoutcast(snm_6, streamName, snm_1, snm_7, snm_2, snm_3, snm_4, snm_8, snm_9, snm_5);
+                                string address = GetItemAttributeString(String.Format("address{0}", i), "value");
+                                string pwd = GetItemAttributeString(String.Format("shoutcastpwd{0}", i), "value");
+                                string shName = GetItemAttributeString(String.Format("shoutcastname{0}", i), "value");
+                                string genre = GetItemAttributeString(String.Format("shoutcastgenre{0}", i), "value");
+                                string url = GetItemAttributeString(String.Format("shoutcasturl{0}", i), "value");
+                                uint version = GetItemAttributeUint(String.Format("shoutcastversion{0}", i), "value");
+                                uint streamId = GetItemAttributeUint(String.Format("shoutcaststreamid{0}", i), "value");
+                                string metadata = GetItemAttributeString(String.Format("metadata{0}", i), "value");
+                                bool isPublic = (0 != GetItemAttributeUint(String.Format("shoutcastpub{0}", i), "value"));
+                                SetShoutcast(version, streamName, address, streamId, pwd, shName, genre, metadata, isPublic, url);
                             }
                             break;
                         case "icecast":
                             {
-                                string snm_x = GetItemAttributeString(String.Format("address{0}", i), "value");
+                                string fullAddress = GetItemAttributeString(String.Format("address{0}", i), "value");
                                 // The first group is greedy, so the split happens at the last
                                 // slash. For example, "host:8000/live/radio" gives the address
                                 // "host:8000/live" and the mount point "radio". With no slash, the
                                 // whole text is the address and the mount point is empty.
-                                Regex aCiRx = new Regex("^(.*)/(.*)$", RegexOptions.Singleline);
-                                Match aCiMt = aCiRx.Match(snm_x);
-                                string snm_1, snm_2;
-                                if (aCiMt.Success)
+                                Regex rxLastSlash = new Regex("^(.*)/(.*)$", RegexOptions.Singleline);
+                                Match match = rxLastSlash.Match(fullAddress);
+                                string address, mountpoint;
+                                if (match.Success)
                                 {
-                                    snm_1 = aCiMt.Groups[1].Value.ToString();
-                                    snm_2 = aCiMt.Groups[2].Value.ToString();
+                                    address = match.Groups[1].Value;
+                                    mountpoint = match.Groups[2].Value;
                                 }
                                 else
                                 {
-                                    snm_1 = snm_x;
-                                    snm_2 = "";
+                                    address = fullAddress;
+                                    mountpoint = "";
                                 }
-                                string snm_3 = GetItemAttributeString(String.Format("sourceuser{0}", i), "value");
-                                string snm_4 = GetItemAttributeString(String.Format("shoutcastpwd{0}", i), "value");
-                                string snm_5 = GetItemAttributeString(String.Format("shoutcastname{0}", i), "value");
-                                string snm_6 = GetItemAttributeString(String.Format("shoutcastgenre{0}", i), "value");
-                                string snm_7 = GetItemAttributeString(String.Format("shoutcasturl{0}", i), "value");
-                                string snm_8 = GetItemAttributeString(String.Format("metadata{0}", i), "value");
-                                string snm_9 = GetItemAttributeString(String.Format("adminuser{0}", i), "value");
-                                string snm_10 = GetItemAttributeString(String.Format("adminpass{0}", i), "value");
-                                bool snm_11 = (0 != GetItemAttributeUint(String.Format("shoutcastpub{0}", i), "value"));
-                                SetIcecast(streamName, snm_1, snm_2, snm_3, snm_4, snm_5, snm_6, snm_8, snm_9, snm_10, snm_11, snm_7);
+                                string sourceuser = GetItemAttributeString(String.Format("sourceuser{0}", i), "value");
+                                string pwd = GetItemAttributeString(String.Format("shoutcastpwd{0}", i), "value");
+                                string shName = GetItemAttributeString(String.Format("shoutcastname{0}", i), "value");
+                                string genre = GetItemAttributeString(String.Format("shoutcastgenre{0}", i), "value");
+                                string url = GetItemAttributeString(String.Format("shoutcasturl{0}", i), "value");
+                                string metadata = GetItemAttributeString(String.Format("metadata{0}", i), "value");
+                                string adminuser = GetItemAttributeString(String.Format("adminuser{0}", i), "value");
+                                string adminpass = GetItemAttributeString(String.Format("adminpass{0}", i), "value");
+                                bool isPublic = (0 != GetItemAttributeUint(String.Format("shoutcastpub{0}", i), "value"));
+                                SetIcecast(streamName, address, mountpoint, sourceuser, pwd, shName, genre, metadata, adminuser, adminpass, isPublic, url);
                             }
                             break;
                         case "wowza":
                             {
-                                uint snm_1 = GetItemAttributeUint(String.Format("address{0}", i), "value");
-                                string snm_2 = GetItemAttributeString(String.Format("metadata{0}", i), "value");
-                                SetWowza(streamName, snm_1, snm_2);
+                                uint nPort = GetItemAttributeUint(String.Format("address{0}", i), "value");
+                                string metadata = GetItemAttributeString(String.Format("metadata{0}", i), "value");
+                                SetWowza(streamName, nPort, metadata);
                             }
                             break;
                         case "wm":
                             {
-                                bool snm_3 = (0 != GetItemAttributeUint(String.Format("usewmport{0}", i), "value"));
-                                bool snm_4 = (0 != GetItemAttributeUint(String.Format("usewmaddress{0}", i), "value"));
-                                uint snm_1;
-                                uint snm_5;
+                                bool bUseLocalPort = (0 != GetItemAttributeUint(String.Format("usewmport{0}", i), "value"));
+                                bool bUseServerAddress = (0 != GetItemAttributeUint(String.Format("usewmaddress{0}", i), "value"));
+                                uint nPort;
+                                uint nMaxClients;
                                 // The port and client limit are read only when the local port is
                                 // in use, the same way ReqSendRequest writes them only in that
                                 // case. Otherwise they are stored as 0.
-                                if (snm_3)
+                                if (bUseLocalPort)
                                 {
-                                    snm_1 = GetItemAttributeUint(String.Format("wmport{0}", i), "value");
-                                    snm_5 = GetItemAttributeUint(String.Format("wmmaxclients{0}", i), "value");
+                                    nPort = GetItemAttributeUint(String.Format("wmport{0}", i), "value");
+                                    nMaxClients = GetItemAttributeUint(String.Format("wmmaxclients{0}", i), "value");
                                 }
                                 else
                                 {
-                                    snm_1 = 0;
-                                    snm_5 = 0;
+                                    nPort = 0;
+                                    nMaxClients = 0;
                                 }
-                                string snm_2;
+                                string serverAddress;
                                 // The push address is read only when the push option is set.
                                 // Otherwise it is empty.
-                                if (snm_4)
-                                    snm_2 = GetItemAttributeString(String.Format("address{0}", i), "value");
+                                if (bUseServerAddress)
+                                    serverAddress = GetItemAttributeString(String.Format("address{0}", i), "value");
                                 else
-                                    snm_2 = "";
-                                bool snm_6 = (0 != GetItemAttributeUint(String.Format("wmuseauth{0}", i), "value"));
-                                string snm_xp_1 = GetItemAttributeString(String.Format("wmusername{0}", i), "value");
-                                string snm_xp_2 = GetItemAttributeString(String.Format("wmpassword{0}", i), "value");
-                                SetWM(streamName, snm_3, snm_1, snm_5, snm_4, snm_2, snm_6, snm_xp_1, snm_xp_2);
+                                    serverAddress = "";
+                                bool bUseAuthentication = (0 != GetItemAttributeUint(String.Format("wmuseauth{0}", i), "value"));
+                                string username = GetItemAttributeString(String.Format("wmusername{0}", i), "value");
+                                string password = GetItemAttributeString(String.Format("wmpassword{0}", i), "value");
+                                SetWM(streamName, bUseLocalPort, nPort, nMaxClients, bUseServerAddress, serverAddress, bUseAuthentication, username, password);
                             }
                             break;
                     }
@@ -323,21 +323,21 @@ namespace MP3Encoder
                 if (strEncodeFmtIndex.Length > 0)
                 {
                     // we are editing an existing encoder instance
-                    int nAacFmtIndex_ = 0;
+                    int nAacFmtIndex = 0;
                     try
                     {
-                        nAacFmtIndex_ = int.Parse(strEncodeFmtIndex);
+                        nAacFmtIndex = int.Parse(strEncodeFmtIndex);
                     }
                     catch (Exception)
                     {
                         // -9999 matches no item Tag, so an unreadable index leaves the loop below
                         // at combo index 0.
-                        nAacFmtIndex_ = -9999;
+                        nAacFmtIndex = -9999;
                     }
-                    int nAacTransportIndex_ = (int)GetItemAttributeUint("transportformat", "value");
+                    int nAacTransportIndex = (int)GetItemAttributeUint("transportformat", "value");
                     // The transport index is used as a combo position directly: 0 ADTS, 1 LATM, 2
                     // RTP.
-                    cmbAACTransport.SelectedIndex = nAacTransportIndex_;
+                    cmbAACTransport.SelectedIndex = nAacTransportIndex;
                     int nCmbMpegIndex = 0;
                     // The saved value is the format Tag, not the combo position, so the matching
                     // item is found by parsing each Tag.
@@ -346,14 +346,14 @@ namespace MP3Encoder
                         int tagint;
                         try
                         {
-                            string str0 = (string)((ComboBoxItem)this.cmbMpegAAC.Items[i]).Tag;
-                            tagint = int.Parse(str0);
+                            string strTag = (string)((ComboBoxItem)this.cmbMpegAAC.Items[i]).Tag;
+                            tagint = int.Parse(strTag);
                         }
                         catch (Exception)
                         {
                             tagint = -1;
                         }
-                        if (tagint == nAacFmtIndex_)
+                        if (tagint == nAacFmtIndex)
                         {
                             nCmbMpegIndex = i;
                             break;
@@ -549,7 +549,7 @@ namespace MP3Encoder
                     this.icecastMountPoint.Text = info.mountpoint;
                     this.icecastAdminUser.Text = info.adminuser;
                     this.icecastAdminPass.Text = info.adminpass;
-                    this.SelectComboBoxItem(ref this.cmbMetadataIcecast, info.metadata);
+                    this.SelectComboBoxItem(this.cmbMetadataIcecast, info.metadata);
                     this.list.IsEnabled = false;
                     this.buttons.Visibility = Visibility.Collapsed;
                     this.add_icecast.Visibility = Visibility.Visible;
@@ -564,7 +564,7 @@ namespace MP3Encoder
                     this.rtmpPassword.Text = info.adminpass;
                     this.cbRTMPUseAuthentication.IsChecked = info.useAuthentication;
                     cbRTMPUseAuthentication_Click(null, null);
-                    this.SelectComboBoxItem(ref this.cmbMetadataRTMP, info.metadata);
+                    this.SelectComboBoxItem(this.cmbMetadataRTMP, info.metadata);
                     this.list.IsEnabled = false;
                     this.buttons.Visibility = Visibility.Collapsed;
                     this.add_rtmp.Visibility = Visibility.Visible;
@@ -592,7 +592,7 @@ namespace MP3Encoder
                         this.shoutcastStreamId.Background = new SolidColorBrush(Colors.LightGray);
                         this.shoutcastStreamId.Text = "";
                     }
-                    this.SelectComboBoxItem(ref this.cmbMetadataShoutcast, info.metadata);
+                    this.SelectComboBoxItem(this.cmbMetadataShoutcast, info.metadata);
                     this.list.IsEnabled = false;
                     this.buttons.Visibility = Visibility.Collapsed;
                     this.add_shoutcast.Visibility = Visibility.Visible;
@@ -600,7 +600,7 @@ namespace MP3Encoder
                 case StreamInfo.EStreamType.STREAMTYPE_WOWZA:
                     this.streamNameWowza.Text = editingStreamName;
                     this.wowzaLocalPort.Text = String.Format("{0}", info.wowzaPort);
-                    this.SelectComboBoxItem(ref this.cmbMetadataWowza, info.metadata);
+                    this.SelectComboBoxItem(this.cmbMetadataWowza, info.metadata);
                     this.list.IsEnabled = false;
                     this.buttons.Visibility = Visibility.Collapsed;
                     this.add_wowza.Visibility = Visibility.Visible;
@@ -678,8 +678,7 @@ namespace MP3Encoder
             // Every character other than letters, digits, underscore and dot becomes '_'. For
             // example, "my radio" gives streamServerAddress + "my_radio".
             string rep = new Regex(@"[^a-zA-Z0-9_\.]").Replace(resId, "_");
-            string str = streamServerAddress + rep;
-            return str;
+            return streamServerAddress + rep;
         }
         private void OnSaveHttp(object sender, RoutedEventArgs e)
         {
@@ -700,8 +699,7 @@ namespace MP3Encoder
             info.streamName = streamName;
             // The stored resource id is the sanitised form, so the saved address matches the URL
             // shown in the list.
-            string rep = new Regex(@"[^a-zA-Z0-9_\.]").Replace(resId, "_");
-            info.address = rep;
+            info.address = new Regex(@"[^a-zA-Z0-9_\.]").Replace(resId, "_");
             // The old key is removed before the new one is added, so renaming while editing works
             // and keeping the same name does not throw a duplicate-key error.
             if (bIsEditing)
@@ -806,9 +804,8 @@ namespace MP3Encoder
             uint nStreamId = 1;
             if ( false == (bool)this.cbShoutcastV1Protocol.IsChecked )
             {
-                bool pr = false;
-                pr = UInt32.TryParse(this.shoutcastStreamId.Text, out nStreamId);
-                if (pr == false || 0 == nStreamId || nStreamId > 2147483647)
+                bool bParsed = UInt32.TryParse(this.shoutcastStreamId.Text, out nStreamId);
+                if (bParsed == false || 0 == nStreamId || nStreamId > 2147483647)
                 {
                     MessageBox.Show("Cannot parse the stream ID. Please use a number between 1 to 2147483647.");
                     return;
@@ -1209,7 +1206,6 @@ namespace MP3Encoder
             this.add_icecast.Visibility = Visibility.Collapsed;
             this.add_wowza.Visibility = Visibility.Collapsed;
             this.add_wm.Visibility = Visibility.Collapsed;
-            this.add_wm.Visibility = Visibility.Collapsed;
             this.delete_canvas.Visibility = Visibility.Collapsed;
             this.buttons.Visibility = Visibility.Visible;
             this.cmbStreamType.SelectedIndex = 0;
@@ -1249,9 +1245,8 @@ namespace MP3Encoder
         /// </summary>
         private string GetName(string strListLine)
         {
-            int iLv = strListLine.IndexOf(",");
-            string name = (iLv > 0) ? strListLine.Substring(0, iLv) : strListLine;
-            return name;
+            int nComma = strListLine.IndexOf(",");
+            return (nComma > 0) ? strListLine.Substring(0, nComma) : strListLine;
         }
         private void OnSaveAllChanges(object sender, RoutedEventArgs e)
         {
@@ -1310,7 +1305,7 @@ namespace MP3Encoder
             this.btn_saveall.IsEnabled = false;
             post.PostRequest("saveencodersvc.htm", UriKind.Relative);
         }
-        void SelectComboBoxItem(ref ComboBox cmb, string strItem)
+        void SelectComboBoxItem(ComboBox cmb, string strItem)
         {
             int nSel = -1;
             for (int i = 0; i < cmb.Items.Count; i++)
@@ -1604,7 +1599,7 @@ namespace MP3Encoder
             {
                 if (nChan == 1)
                 {
-                    switch ((AAC_OBJ_TYPE)(int)nFmtIndex)
+                    switch ((AAC_OBJ_TYPE)nFmtIndex)
                     {
                         case AAC_OBJ_TYPE.AUD_OBJ_TYP_LC:
                             Set(24, 160);
@@ -1631,7 +1626,7 @@ namespace MP3Encoder
                 }
                 else // stereo
                 {
-                    switch ((AAC_OBJ_TYPE)(int)nFmtIndex)
+                    switch ((AAC_OBJ_TYPE)nFmtIndex)
                     {
                         case AAC_OBJ_TYPE.AUD_OBJ_TYP_LC:
                             Set(32, 320);
