@@ -168,8 +168,7 @@ namespace ControlPanel
             Uri imageUri = new Uri(strName, UriKind.Relative);
 
             // set data as bitmap
-            ImageSource source = new BitmapImage(imageUri);
-            return source;
+            return new BitmapImage(imageUri);
         }
 
         private void Init(string grayName,string focusName,string downName, Canvas c, double x, double y, ImageClickedHandler ev, uint ctx, string tooltip, bool bEnabled)
@@ -368,8 +367,7 @@ namespace ControlPanel
             Uri imageUri = new Uri(strName, UriKind.Relative);
 
             // set data as bitmap
-            ImageSource source = new BitmapImage(imageUri);
-            return source;
+            return new BitmapImage(imageUri);
         }
 
 		public void ShowTooltip(bool bShow = true)

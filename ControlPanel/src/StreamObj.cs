@@ -109,12 +109,12 @@ namespace ControlPanel
             sn.SetValue(Canvas.LeftProperty, 237.0);
             sn.SetValue(Canvas.TopProperty, 23.0);
             
-            String IoName = si.strCalraraPreset;
+            String PresetName = si.strCalraraPreset;
             // AX streams show their audio destination; other types show the listen URL.
             String IoConnection = si.eStreamType == StreamInfo.EStreamType.STREAMTYPE_AX ? si.strAudioDest : si.strListenUrl;
             // Missing strings are shown as "<null>" rather than left blank.
             MyTextBox t1 = new MyTextBox(si.strAudioSource ?? "<null>", 263.0, 40.0);
-            MyTextBox t2 = new MyTextBox(IoName ?? "<null>", 263.0, 57.0);
+            MyTextBox t2 = new MyTextBox(PresetName ?? "<null>", 263.0, 57.0);
             MyTextBox t3 = new MyTextBox(IoConnection ?? "<null>", 263.0, 74.0);
             
             c = new Canvas();
@@ -152,7 +152,7 @@ namespace ControlPanel
                         
             presetBtn = new MyImageButton("stream_panel_ax2.jpg",
                                           c, 235.0, 61.0,
-                                          this.EditPreset_btn,
+                                          this.Preset_btn,
                                           m_nIndex,
                                           "Edit preset parameters",
                                           si.bActive);
@@ -333,7 +333,7 @@ namespace ControlPanel
             m_evOnEdit(m_nIndex);
         }
 
-        private void EditPreset_btn(MyImageButton sender, uint nIndex)
+        private void Preset_btn(MyImageButton sender, uint nIndex)
         {
             m_evOnPresetEdit(m_nIndex);
         }
@@ -499,7 +499,7 @@ namespace ControlPanel
             {
                 case EState.ON:
                     led.SetState(true);
-                    // Only the ON state enables presetBtn, so EditPreset_btn can skip the running
+                    // Only the ON state enables presetBtn, so Preset_btn can skip the running
                     // check that Edit_Preset_btn makes.
                     powerBtn.Enable(true);
                     if (presetBtn != null)
@@ -538,8 +538,7 @@ namespace ControlPanel
         {
             Image img = new Image();
 
-            String file = "" + resource;
-            Uri u = new Uri(file, UriKind.Relative);
+            Uri u = new Uri(resource, UriKind.Relative);
             ImageSource imgSource = new BitmapImage(u);
 
             img.SetValue(Image.SourceProperty, imgSource);
