@@ -37,47 +37,47 @@ namespace PresetEdit
             : base("Bass")
 		{
             // Phat bass runs from 0 to 2, unlike the dB-style -6 to 6 range of deep bass below.
-            Fader    mix1 = new Fader(faderX, fader1Y, faderWidth, 
+            Fader    phatBass = new Fader(faderX, fader1Y, faderWidth, 
                                       param.phatBass, 0.0, 2.0, 1.01, 
                                       nBaseIndex);
-            mix1.ValueChanged = cb;
+            phatBass.ValueChanged = cb;
 
-            Fader    mix2 = new Fader(faderX, fader2Y, faderWidth,
+            Fader    deepBass = new Fader(faderX, fader2Y, faderWidth,
                                       param.deepBass, -6.0, 6.0, 3.0, 
                                       nBaseIndex + 1);
             // Deep bass uses the next index, so the callback separates the two faders by index
             // alone.
-            mix2.ValueChanged = cb;
+            deepBass.ValueChanged = cb;
 
             // labels
 
-            TextBlock    textMix1 = new TextBlock
+            TextBlock    textPhatBass = new TextBlock
             {
                 Text = "Phat Bass",
                 FontFamily = new FontFamily("Trebuchet MS"),
                 FontSize = labelTextSize,
                 Foreground = new SolidColorBrush(Colors.White),
             };
-            textMix1.SetValue(Canvas.LeftProperty, (double)(labelX));
+            textPhatBass.SetValue(Canvas.LeftProperty, (double)(labelX));
             // Label y is 60 - 16 = 44.
-            textMix1.SetValue(Canvas.TopProperty, (double)(fader1Y + labelOffset));
+            textPhatBass.SetValue(Canvas.TopProperty, (double)(fader1Y + labelOffset));
 
-            TextBlock    textMix2 = new TextBlock
+            TextBlock    textDeepBass = new TextBlock
             {
                 Text = "Deep Bass",
                 FontFamily = new FontFamily("Trebuchet MS"),
                 FontSize = labelTextSize,
                 Foreground = new SolidColorBrush(Colors.White),
             };
-            textMix2.SetValue(Canvas.LeftProperty, (double)(labelX));
-            textMix2.SetValue(Canvas.TopProperty, (double)(fader2Y + labelOffset));
+            textDeepBass.SetValue(Canvas.LeftProperty, (double)(labelX));
+            textDeepBass.SetValue(Canvas.TopProperty, (double)(fader2Y + labelOffset));
 
             // display controls
-            Children.Add(mix1);
-            Children.Add(mix2);
+            Children.Add(phatBass);
+            Children.Add(deepBass);
 
-            Children.Add(textMix1);
-            Children.Add(textMix2);
+            Children.Add(textPhatBass);
+            Children.Add(textDeepBass);
 		}
     }
 }

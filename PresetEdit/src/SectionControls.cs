@@ -211,9 +211,9 @@ namespace PresetEdit
 
             Children.Add(indic);
 
-            MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(MySlider_MouseLeftButtonDown);
-            MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(MySlider_MouseLeftButtonUp);
-            MouseMove += new System.Windows.Input.MouseEventHandler(MySlider_MouseMove);
+            MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(Fader_MouseLeftButtonDown);
+            MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(Fader_MouseLeftButtonUp);
+            MouseMove += new System.Windows.Input.MouseEventHandler(Fader_MouseMove);
 
             SetValue(Canvas.LeftProperty, (double)x);
             SetValue(Canvas.TopProperty, (double)y);
@@ -270,7 +270,7 @@ namespace PresetEdit
             knob.SetValue(Canvas.LeftProperty, X - knobXOffsetToCenter);
         }
 
-        void MySlider_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        void Fader_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (bTracking)
             {
@@ -279,13 +279,13 @@ namespace PresetEdit
             }
         }
 
-        void MySlider_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        void Fader_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             this.ReleaseMouseCapture();
             bTracking = false;
         }
 
-        void MySlider_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        void Fader_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // Capture keeps moves and the release arriving while the pointer is off the control.
             // Dragging past either end then pins the value, and tracking always ends. A press
@@ -324,7 +324,7 @@ namespace PresetEdit
         uint nOption;
         int leftBtnX;
         int rightBtnX;
-        bool rigthBtnDown;
+        bool rightBtnDown;
         bool leftBtnDown;
         uint ctx;
 
@@ -415,7 +415,7 @@ namespace PresetEdit
         /// </summary>
         void btnRight_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            rigthBtnDown = false;
+            rightBtnDown = false;
             btnRight.SetValue(Canvas.LeftProperty, (double)rightBtnX);
             btnRight.SetValue(Canvas.TopProperty, 0.0);
         }
@@ -433,11 +433,11 @@ namespace PresetEdit
         /// </summary>
         void btnRight_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            if (rigthBtnDown && nOption < options.Count() - 1)
+            if (rightBtnDown && nOption < options.Count() - 1)
             {
                 nOption++;
                 indic.Text = options[nOption];
-                rigthBtnDown = false;
+                rightBtnDown = false;
                 btnRight.SetValue(Canvas.LeftProperty, (double)rightBtnX);
                 btnRight.SetValue(Canvas.TopProperty, 0.0);
                 if (null != ValueChanged)
@@ -455,7 +455,7 @@ namespace PresetEdit
         {
             if (nOption < options.Count() - 1)
             {
-                rigthBtnDown = true;
+                rightBtnDown = true;
                 btnRight.SetValue(Canvas.LeftProperty, (double)rightBtnX + 1);
                 btnRight.SetValue(Canvas.TopProperty, 1.0);
             }

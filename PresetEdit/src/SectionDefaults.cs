@@ -37,7 +37,7 @@ namespace PresetEdit
         /// Component URI of a font embedded in this assembly.
         /// </summary>
         public const string lcdFontResource = "PresetEdit;component/Crysta2.ttf";
-        public const string ldcFontFamily = "Crystal";
+        public const string lcdFontFamily = "Crystal";
         public const int lcdFontSize = 20;
         public const int lcdTopPadding = 7;
 
