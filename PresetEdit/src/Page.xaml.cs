@@ -169,7 +169,7 @@ namespace PresetEdit
  	}
 		
 		private void cbOnConnect() {
-			netCmd.StartPresetMeterData  ( streamName, 105, 39, 88, 27 );
+			netCmd.StartPresetMeterData  ( streamName, MeterSection.ioMeterHeight, MeterSection.ioMeterdB, MeterSection.otherMeterHeight, MeterSection.otherMeterdB );
 		}
 
 		private void cbOnSetPresetMeterData ( bool bSuccess ) {

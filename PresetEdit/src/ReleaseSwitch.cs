@@ -84,31 +84,31 @@ namespace PresetEdit
             {
                 Text = "Slow",
                 FontFamily = new FontFamily("Trebuchet MS"),
-                FontSize = 10,
+                FontSize = textSize,
                 Foreground = new SolidColorBrush(Colors.White),
             };
-            text1.SetValue(Canvas.LeftProperty, 70.0);
-            text1.SetValue(Canvas.TopProperty, 12.0);
+            text1.SetValue(Canvas.LeftProperty, (double)textX);
+            text1.SetValue(Canvas.TopProperty, (double)text1Y);
 
             TextBlock    text2 = new TextBlock
             {
                 Text = "Medium",
                 FontFamily = new FontFamily("Trebuchet MS"),
-                FontSize = 10,
+                FontSize = textSize,
                 Foreground = new SolidColorBrush(Colors.White),
             };
-            text2.SetValue(Canvas.LeftProperty, 70.0);
-            text2.SetValue(Canvas.TopProperty, 30.0);
+            text2.SetValue(Canvas.LeftProperty, (double)textX);
+            text2.SetValue(Canvas.TopProperty, (double)text2Y);
 
             TextBlock    text3 = new TextBlock
             {
                 Text = "Fast",
                 FontFamily = new FontFamily("Trebuchet MS"),
-                FontSize = 10,
+                FontSize = textSize,
                 Foreground = new SolidColorBrush(Colors.White),
             };
-            text3.SetValue(Canvas.LeftProperty, 70.0);
-            text3.SetValue(Canvas.TopProperty, 48.0);
+            text3.SetValue(Canvas.LeftProperty, (double)textX);
+            text3.SetValue(Canvas.TopProperty, (double)text3Y);
 
             Rectangle    surround = new Rectangle
             {

@@ -46,9 +46,9 @@ namespace PresetEdit
             this.dMaxVal = dMaxVal;
 
             indic = new TextBlock();
-            indic.FontSource = Loaders.LoadFontResource("PresetEdit;component/Crysta2.ttf");
-            indic.FontFamily = new FontFamily("Crystal");
-            indic.FontSize = 20;
+            indic.FontSource = Loaders.LoadFontResource(SectionDefaults.lcdFontResource);
+            indic.FontFamily = new FontFamily(SectionDefaults.lcdFontFamily);
+            indic.FontSize = SectionDefaults.lcdFontSize;
             indic.TextAlignment = TextAlignment.Right;
             indic.Foreground = new SolidColorBrush(SectionDefaults.lcdFontColor);
 
@@ -73,7 +73,7 @@ namespace PresetEdit
             double ix = width - (w + edgeX + indicPadding);
             indic.Width = w;
             indic.SetValue(Canvas.LeftProperty, ix);
-            indic.SetValue(Canvas.TopProperty, 7.0);
+            indic.SetValue(Canvas.TopProperty, (double)SectionDefaults.lcdTopPadding);
 
             // The track stops edgeX short of the readout background.
             trackX2 = (int)ix - edgeX - indicPadding;
@@ -336,9 +336,9 @@ namespace PresetEdit
             this.ctx = ctx;
             indic = new TextBlock
             {
-                FontSource = Loaders.LoadFontResource("PresetEdit;component/Crysta2.ttf"),
-                FontFamily = new FontFamily("Crystal"),
-                FontSize = 20,
+                FontSource = Loaders.LoadFontResource(SectionDefaults.lcdFontResource),
+                FontFamily = new FontFamily(SectionDefaults.lcdFontFamily),
+                FontSize = SectionDefaults.lcdFontSize,
                 TextAlignment = TextAlignment.Right,
                 Foreground = new SolidColorBrush(SectionDefaults.lcdFontColor)
             }; 
@@ -362,15 +362,15 @@ namespace PresetEdit
             Rectangle indicBkg = new Rectangle();
             indicBkg.Width = w + 16;
             indicBkg.Height = ctrlHeight - 6;
-            indicBkg.RadiusX = 3;
-            indicBkg.RadiusY = 3;
+            indicBkg.RadiusX = radius;
+            indicBkg.RadiusY = radius;
             indicBkg.Fill = new SolidColorBrush(Colors.Black);
             indicBkg.Stroke = new SolidColorBrush(Colors.Black);
             indicBkg.SetValue(Canvas.LeftProperty, (double)edgeX);
-            indicBkg.SetValue(Canvas.TopProperty, 3.0);
+            indicBkg.SetValue(Canvas.TopProperty, (double)indicBkgPadY);
 
-            indic.SetValue(Canvas.LeftProperty, (double)edgeX + 8);
-            indic.SetValue(Canvas.TopProperty, 7.0);
+            indic.SetValue(Canvas.LeftProperty, (double)edgeX + indicPadding);
+            indic.SetValue(Canvas.TopProperty, (double)SectionDefaults.lcdTopPadding);
             // The buttons sit buttonXoffset past the readout background, the right one directly
             // after the left. Example: w 60 gives a background 76 wide, leftBtnX 96, rightBtnX 116
             // and a Width of 143, which ends at the right button's far edge.
@@ -399,8 +399,8 @@ namespace PresetEdit
             Rectangle back = new Rectangle();
             back.Width = this.Width;
             back.Height = ctrlHeight;
-            back.RadiusX = 3;
-            back.RadiusY = 3;
+            back.RadiusX = radius;
+            back.RadiusY = radius;
             back.Fill = new SolidColorBrush(Colors.Gray);
             back.Stroke = new SolidColorBrush(Colors.Black);
             Children.Add(back);
@@ -417,14 +417,14 @@ namespace PresetEdit
         {
             rightBtnDown = false;
             btnRight.SetValue(Canvas.LeftProperty, (double)rightBtnX);
-            btnRight.SetValue(Canvas.TopProperty, 0.0);
+            btnRight.SetValue(Canvas.TopProperty, (double)buttonTopPadding);
         }
 
         void btnLeft_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
             leftBtnDown = false;
             btnLeft.SetValue(Canvas.LeftProperty, (double)leftBtnX);
-            btnLeft.SetValue(Canvas.TopProperty, 0.0);
+            btnLeft.SetValue(Canvas.TopProperty, (double)buttonTopPadding);
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace PresetEdit
                 indic.Text = options[nOption];
                 rightBtnDown = false;
                 btnRight.SetValue(Canvas.LeftProperty, (double)rightBtnX);
-                btnRight.SetValue(Canvas.TopProperty, 0.0);
+                btnRight.SetValue(Canvas.TopProperty, (double)buttonTopPadding);
                 if (null != ValueChanged)
                 {
                     ValueChanged(ctx, nOption);
@@ -457,7 +457,7 @@ namespace PresetEdit
             {
                 rightBtnDown = true;
                 btnRight.SetValue(Canvas.LeftProperty, (double)rightBtnX + 1);
-                btnRight.SetValue(Canvas.TopProperty, 1.0);
+                btnRight.SetValue(Canvas.TopProperty, (double)buttonTopPadding + 1);
             }
         }
 
@@ -469,7 +469,7 @@ namespace PresetEdit
                 indic.Text = options[nOption];
                 leftBtnDown = false;
                 btnLeft.SetValue(Canvas.LeftProperty, (double)leftBtnX);
-                btnLeft.SetValue(Canvas.TopProperty, 0.0);
+                btnLeft.SetValue(Canvas.TopProperty, (double)buttonTopPadding);
                 if (null != ValueChanged)
                 {
                     ValueChanged(ctx, nOption);
@@ -483,7 +483,7 @@ namespace PresetEdit
             {
                 leftBtnDown = true;
                 btnLeft.SetValue(Canvas.LeftProperty, (double)leftBtnX + 1);
-                btnLeft.SetValue(Canvas.TopProperty, 1.0);
+                btnLeft.SetValue(Canvas.TopProperty, (double)buttonTopPadding + 1);
             }
         }
     }
@@ -516,7 +516,7 @@ namespace PresetEdit
 
         public OnOffSwitch(int x, int y, bool bOn, uint nIndex)
         {
-            led1 = new LED(49, 15, bOn);
+            led1 = new LED(ledX, ledY, bOn);
             SetValue(Canvas.LeftProperty, (double)x);
             SetValue(Canvas.TopProperty, (double)y);
             this.bOn = bOn;
@@ -529,21 +529,21 @@ namespace PresetEdit
             Rectangle back = new Rectangle();
             back.Width = width;
             back.Height = height;
-            back.RadiusX = 3;
-            back.RadiusY = 3;
+            back.RadiusX = radius;
+            back.RadiusY = radius;
             back.Fill = new SolidColorBrush(Colors.Gray);
             back.Stroke = new SolidColorBrush(Colors.Black);
 
             Image cutout = new Image();
             cutout.Source = Loaders.LoadImageSource("on_off_switch_cutout.png");
-            cutout.SetValue(Canvas.LeftProperty, 13.0);
-            cutout.SetValue(Canvas.TopProperty, 15.0);
+            cutout.SetValue(Canvas.LeftProperty, (double)cutoutX);
+            cutout.SetValue(Canvas.TopProperty, (double)cutoutY);
 
             knob = new Image();
             knob.Source = Loaders.LoadImageSource("on_off_switch_knob.png");
             // The knob sits at 23 when on and 13 when off. The press handler must use the same
             // positions.
-            knob.SetValue(Canvas.LeftProperty, bOn ? 23.0 : 13);
+            knob.SetValue(Canvas.LeftProperty, bOn ? (double)knobX2 : knobX1);
             knob.SetValue(Canvas.TopProperty, 15.0);
 
             TextBlock txtOFF = new TextBlock();
@@ -551,15 +551,15 @@ namespace PresetEdit
             txtOFF.FontFamily = new FontFamily("Trebuchet MS");
             txtOFF.FontSize = 8;
             txtOFF.Foreground = new SolidColorBrush(Colors.White);
-            txtOFF.SetValue(Canvas.LeftProperty, 14.0);
-            txtOFF.SetValue(Canvas.TopProperty, 5.0);
+            txtOFF.SetValue(Canvas.LeftProperty, (double)offX);
+            txtOFF.SetValue(Canvas.TopProperty, (double)offY);
 
             TextBlock txtON = new TextBlock();
             txtON.Text = "ON";
             txtON.FontFamily = new FontFamily("Trebuchet MS");
             txtON.FontSize = 8;
             txtON.Foreground = new SolidColorBrush(Colors.White);
-            txtON.SetValue(Canvas.LeftProperty, 34.0);
+            txtON.SetValue(Canvas.LeftProperty, (double)onX);
             txtON.SetValue(Canvas.TopProperty, 5.0);
 
             // A transparent cover over the whole switch. It is added last so it lies on top, and
@@ -568,8 +568,8 @@ namespace PresetEdit
             Rectangle hit = new Rectangle();
             hit.Width = width;
             hit.Height = height;
-            hit.RadiusX = 3;
-            hit.RadiusY = 3;
+            hit.RadiusX = radius;
+            hit.RadiusY = radius;
             hit.Fill = new SolidColorBrush(Colors.Transparent);
             hit.Stroke = new SolidColorBrush(Colors.Transparent);
             hit.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(knob_MouseLeftButtonDown);
@@ -591,7 +591,7 @@ namespace PresetEdit
         void knob_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             bOn = !bOn;
-            knob.SetValue(Canvas.LeftProperty, bOn ? 23.0 : 13);
+            knob.SetValue(Canvas.LeftProperty, bOn ? (double)knobX2 : knobX1);
             led1.SetState(bOn);
             if (null != ValueChanged)
             {
