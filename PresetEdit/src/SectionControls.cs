@@ -136,23 +136,23 @@ namespace PresetEdit
             int markerIntervalDelta = Math.Abs((int)(dMarkDistance / dValDeltaPerPixel));
             Line zeroMarker;
             int nMarkerY1 = 3;
-            int nMarkerY2 = (int)nMarkerY1 + 8;
+            int nMarkerY2 = nMarkerY1 + 8;
 
             // The zero marker is two white lines, one above and one below the track, one pixel
             // right of zeroX.
             zeroMarker = new Line();
-            zeroMarker.X1 = (double)zeroX + 1;
-            zeroMarker.X2 = (double)zeroX + 1;
-            zeroMarker.Y1 = (double)nMarkerY1;
-            zeroMarker.Y2 = (double)nMarkerY2;
+            zeroMarker.X1 = zeroX + 1;
+            zeroMarker.X2 = zeroX + 1;
+            zeroMarker.Y1 = nMarkerY1;
+            zeroMarker.Y2 = nMarkerY2;
             zeroMarker.Stroke = new SolidColorBrush(Colors.White);
             Children.Add(zeroMarker);
 
             zeroMarker = new Line();
-            zeroMarker.X1 = (double)zeroX + 1;
-            zeroMarker.X2 = (double)zeroX + 1;
-            zeroMarker.Y1 = (double)((int)trackY + 6);
-            zeroMarker.Y2 = (double)ctrlHeight - 3;
+            zeroMarker.X1 = zeroX + 1;
+            zeroMarker.X2 = zeroX + 1;
+            zeroMarker.Y1 = (int)trackY + 6;
+            zeroMarker.Y2 = ctrlHeight - 3;
             zeroMarker.Stroke = new SolidColorBrush(Colors.White);
             Children.Add(zeroMarker);
 
@@ -165,18 +165,18 @@ namespace PresetEdit
             while (markerX > trackX1 + 3)
             {
                 marker = new Line();
-                marker.X1 = (double)markerX;
-                marker.X2 = (double)markerX;
-                marker.Y1 = (double)nMarkerY1 + 1;
-                marker.Y2 = (double)nMarkerY1 + 6 + 1;
+                marker.X1 = markerX;
+                marker.X2 = markerX;
+                marker.Y1 = nMarkerY1 + 1;
+                marker.Y2 = nMarkerY1 + 6 + 1;
                 marker.Stroke = new SolidColorBrush(Color.FromArgb(0xFF, 0xEE, 0xEE, 0xEE));
                 Children.Add(marker);
 
                 marker = new Line();
-                marker.X1 = (double)markerX;
-                marker.X2 = (double)markerX;
-                marker.Y1 = (double)((int)trackY + 6 + 1);
-                marker.Y2 = (double)ctrlHeight - 4;
+                marker.X1 = markerX;
+                marker.X2 = markerX;
+                marker.Y1 = (int)trackY + 6 + 1;
+                marker.Y2 = ctrlHeight - 4;
                 marker.Stroke = new SolidColorBrush(Color.FromArgb(0xFF, 0xEE, 0xEE, 0xEE));
                 Children.Add(marker);
 
@@ -187,18 +187,18 @@ namespace PresetEdit
             while (markerX < trackX2 - 3)
             {
                 marker = new Line();
-                marker.X1 = (double)markerX;
-                marker.X2 = (double)markerX;
-                marker.Y1 = (double)nMarkerY1 + 1;
-                marker.Y2 = (double)nMarkerY1 + 6 + 1;
+                marker.X1 = markerX;
+                marker.X2 = markerX;
+                marker.Y1 = nMarkerY1 + 1;
+                marker.Y2 = nMarkerY1 + 6 + 1;
                 marker.Stroke = new SolidColorBrush(Color.FromArgb(0xFF, 0xEE, 0xEE, 0xEE));
                 Children.Add(marker);
 
                 marker = new Line();
-                marker.X1 = (double)markerX;
-                marker.X2 = (double)markerX;
-                marker.Y1 = (double)((int)trackY + 6 + 1);
-                marker.Y2 = (double)ctrlHeight - 4;
+                marker.X1 = markerX;
+                marker.X2 = markerX;
+                marker.Y1 = (int)trackY + 6 + 1;
+                marker.Y2 = ctrlHeight - 4;
                 marker.Stroke = new SolidColorBrush(Color.FromArgb(0xFF, 0xEE, 0xEE, 0xEE));
                 Children.Add(marker);
 
@@ -275,7 +275,7 @@ namespace PresetEdit
             if (bTracking)
             {
                 Point currentPos = e.GetPosition(this);
-                SetKnobPos((double)currentPos.X);
+                SetKnobPos(currentPos.X);
             }
         }
 
@@ -294,7 +294,7 @@ namespace PresetEdit
             bTracking = true;
 
             Point currentPos = e.GetPosition(this);
-            SetKnobPos((double)currentPos.X);
+            SetKnobPos(currentPos.X);
         }
     }
 

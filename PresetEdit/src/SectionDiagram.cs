@@ -47,21 +47,21 @@ namespace PresetEdit
 
             // Each button's context is its own array index. OnClick stores that index as the new
             // selection.
-            buttons[0] = new SectionDiagramButton(x, yline1, OnClick, (uint)0, false);
-            buttons[1] = new SectionDiagramButton(x, yline2, OnClick, (uint)1, false);
+            buttons[0] = new SectionDiagramButton(x, yline1, OnClick, 0, false);
+            buttons[1] = new SectionDiagramButton(x, yline2, OnClick, 1, false);
             x += 53;
-            buttons[2] = new SectionDiagramButton(x, yline2, OnClick, (uint)2, false);
+            buttons[2] = new SectionDiagramButton(x, yline2, OnClick, 2, false);
             x += 53;
-            buttons[3] = new SectionDiagramButton(x, yline2, OnClick, (uint)3, false);
+            buttons[3] = new SectionDiagramButton(x, yline2, OnClick, 3, false);
             x += 53;
-            buttons[4] = new SectionDiagramButton(x, yline1, OnClick, (uint)4, false);
-            buttons[5] = new SectionDiagramButton(x, yline2, OnClick, (uint)5, false);
-            buttons[6] = new SectionDiagramButton(x, yline3, OnClick, (uint)6, false);
+            buttons[4] = new SectionDiagramButton(x, yline1, OnClick, 4, false);
+            buttons[5] = new SectionDiagramButton(x, yline2, OnClick, 5, false);
+            buttons[6] = new SectionDiagramButton(x, yline3, OnClick, 6, false);
             x += 53;
-            buttons[7] = new SectionDiagramButton(x, yline2, OnClick, (uint)7, false);
+            buttons[7] = new SectionDiagramButton(x, yline2, OnClick, 7, false);
             x += 53;
-            buttons[8] = new SectionDiagramButton(x, yline2, OnClick, (uint)8, false);
-            buttons[9] = new SectionDiagramButton(x, yline3, OnClick, (uint)9, false);
+            buttons[8] = new SectionDiagramButton(x, yline2, OnClick, 8, false);
+            buttons[9] = new SectionDiagramButton(x, yline3, OnClick, 9, false);
 
             buttons[nSelection].Select(true);
 
